@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace SteamWrap
 {
@@ -16,6 +17,18 @@ namespace SteamWrap
 		private unsafe char* pFilePath;
 		private string psFilePath;
 		private readonly List<String> lsCurrentLeaderboard;
+
+		/// <summary>
+		/// The native side writes the entry names to a new temporary file, whose path it holds.
+		/// </summary>
+		public unsafe SteamLeaderboards()
+		{
+			m_iProgress = 0;
+			lsCurrentLeaderboard = new List<String>();
+			psFilePath = Path.GetTempFileName();
+			pFilePath = (char*)Marshal.StringToHGlobalUni(psFilePath);
+			m_pxLeaderboards = NativeMethods.newLeaderboards(pFilePath);
+		}
 
 		public unsafe void UpdateLeaderboards()
 		{

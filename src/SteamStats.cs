@@ -22,7 +22,7 @@ namespace SteamWrap
 
 		private unsafe CStatsAndAchievements* m_pxStatsAndAchievements;
 
-		public SteamStats()
+		public unsafe SteamStats()
 		{
 			m_iStatsLoaded = 0;
 			m_nTotalGamesPlayed = 0;
@@ -31,6 +31,7 @@ namespace SteamWrap
 			m_flTotalFeetTraveled = 0f;
 			m_flMaxFeetTraveled = 0f;
 			m_flAverageSpeed = 0f;
+			m_pxStatsAndAchievements = NativeMethods.newClientStatsAchievs();
 		}
 
 		private unsafe void releaseMem()

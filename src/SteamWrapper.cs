@@ -20,14 +20,13 @@ namespace SteamWrap
 		}
 
 		/// <summary>
-		/// Reads UTF-16, while StringToConstNative writes ANSI. A round trip through StringTest
-		/// therefore does not return the input text.
+		/// Reads the ANSI text that StringToConstNative writes.
 		/// </summary>
 		public static unsafe String ConstNativeToString(sbyte* p_chars)
 		{
 			sbyte* t;
 			t = p_chars;
-			return Marshal.PtrToStringUni((IntPtr)t);
+			return Marshal.PtrToStringAnsi((IntPtr)t);
 		}
 
 		/// <summary>
