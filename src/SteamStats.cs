@@ -43,6 +43,7 @@ namespace SteamWrap
 				pStats = m_pxStatsAndAchievements;
 
 				  NativeMethods.freeClientStatsAchievs(pStats);
+				m_pxStatsAndAchievements = null;
 			}
 		}
 
@@ -113,8 +114,11 @@ namespace SteamWrap
 
 		public unsafe Boolean GotAchievement(String p_string)
 		{
-			// The HGlobal buffer from StringToNative is never freed, so every call leaks it.
-			return NativeMethods.GotAchievement(m_pxStatsAndAchievements, StringToNative(p_string));
+			sbyte* pchName = StringToNative(p_string);
+			Boolean bGot = NativeMethods.GotAchievement(m_pxStatsAndAchievements, pchName);
+
+			Marshal.FreeHGlobal((IntPtr)pchName);
+			return bGot;
 		}
 
 		public unsafe void UnlockAchievement(Int32 p_iAchievement)

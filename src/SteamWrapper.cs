@@ -12,11 +12,11 @@ namespace SteamWrap
 		public int iPublicZ;
 
 		/// <summary>
-		/// PtrToStringAuto reads ANSI or Unicode depending on the platform.
+		/// Reads single-byte ANSI text on every platform.
 		/// </summary>
 		public static unsafe String NativeToString(sbyte* p_chars)
 		{
-			return Marshal.PtrToStringAuto((IntPtr)p_chars);
+			return Marshal.PtrToStringAnsi((IntPtr)p_chars);
 		}
 
 		/// <summary>
@@ -105,6 +105,7 @@ namespace SteamWrap
 
 			sbyte* somechars = StringToConstNative(p_enryString);
 			hObj = ConstNativeToString(somechars);
+			Marshal.FreeHGlobal((IntPtr)somechars);
 			retVal = hObj;
 
 			return retVal;

@@ -74,6 +74,9 @@ public class SteamWrapTests
 		xOther.UpdateStatsAchievements();
 		Assert.Equal(3, xOther.m_iStatsLoaded);
 		Assert.Equal(0, xOther.m_nTotalGamesPlayed);
+
+		xOther.Dispose();
+		xOther.Dispose();
 	}
 
 	[Fact]
