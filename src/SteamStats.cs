@@ -38,11 +38,7 @@ namespace SteamWrap
 		{
 			if (m_pxStatsAndAchievements != null)
 			{
-				CStatsAndAchievements* pStats;
-
-				pStats = m_pxStatsAndAchievements;
-
-				  NativeMethods.freeClientStatsAchievs(pStats);
+				NativeMethods.freeClientStatsAchievs(m_pxStatsAndAchievements);
 				m_pxStatsAndAchievements = null;
 			}
 		}

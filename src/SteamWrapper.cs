@@ -24,9 +24,7 @@ namespace SteamWrap
 		/// </summary>
 		public static unsafe String ConstNativeToString(sbyte* p_chars)
 		{
-			sbyte* t;
-			t = p_chars;
-			return Marshal.PtrToStringAnsi((IntPtr)t);
+			return Marshal.PtrToStringAnsi((IntPtr)p_chars);
 		}
 
 		/// <summary>
@@ -98,17 +96,13 @@ namespace SteamWrap
 			NativeMethods.SteamAPI_RunCallbacks();
 		}
 
-		public unsafe String StringTest(String p_enryString)
+		public unsafe String StringTest(String p_entryString)
 		{
-			String hObj = null;
-			String retVal;
+			sbyte* somechars = StringToConstNative(p_entryString);
+			String sText = ConstNativeToString(somechars);
 
-			sbyte* somechars = StringToConstNative(p_enryString);
-			hObj = ConstNativeToString(somechars);
 			Marshal.FreeHGlobal((IntPtr)somechars);
-			retVal = hObj;
-
-			return retVal;
+			return sText;
 		}
 
 
