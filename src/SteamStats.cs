@@ -137,9 +137,9 @@ namespace SteamWrap
 		/// Only the disposing path frees native memory. The class has no finalizer, so an instance
 		/// that is never disposed is not released.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean p_b)
+		protected virtual void Dispose(Boolean p_bDisposing)
 		{
-			if (p_b)
+			if (p_bDisposing)
 				releaseMem();
 		}
 
