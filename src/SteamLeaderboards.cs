@@ -15,7 +15,7 @@ namespace SteamWrap
 		public int m_iProgress;
 		private unsafe CLeaderboards* m_pxLeaderboards;
 		private unsafe char* pFilePath;
-		private string psFilePath;
+		private String sFilePath;
 		private readonly List<String> lsCurrentLeaderboard;
 
 		/// <summary>
@@ -25,8 +25,8 @@ namespace SteamWrap
 		{
 			m_iProgress = 0;
 			lsCurrentLeaderboard = new List<String>();
-			psFilePath = Path.GetTempFileName();
-			pFilePath = (char*)Marshal.StringToHGlobalUni(psFilePath);
+			sFilePath = Path.GetTempFileName();
+			pFilePath = (char*)Marshal.StringToHGlobalUni(sFilePath);
 			m_pxLeaderboards = NativeMethods.newLeaderboards(pFilePath);
 		}
 
@@ -144,7 +144,7 @@ namespace SteamWrap
 		}
 
 		/// <summary>
-		/// The native call writes the entry names to the file at psFilePath, one per line, and the
+		/// The native call writes the entry names to the file at sFilePath, one per line, and the
 		/// list is then rebuilt from that file in entry order.
 		/// </summary>
 		public unsafe void BuildCurrentLeaderboardNames()
@@ -157,7 +157,7 @@ namespace SteamWrap
 
 			// The reader is not in a using block, so an exception while reading leaves the file
 			// open.
-			sr = new StreamReader(psFilePath);
+			sr = new StreamReader(sFilePath);
 
 			while (!sr.EndOfStream)
 				lsCurrentLeaderboard.Add(sr.ReadLine());
